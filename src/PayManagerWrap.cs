@@ -8,27 +8,27 @@ public class PayManagerWrap
     {
         // The array lengths must match the number of entries filled in, otherwise RegisterLib
         // receives null slots.
-        LuaMethod[] type1 = new LuaMethod[8];
-        type1[0] = new LuaMethod("Init", new LuaInterface.LuaCSFunction(Init));
-        type1[1] = new LuaMethod("Clean", new LuaInterface.LuaCSFunction(Clean));
-        type1[2] = new LuaMethod("CheckUnfinishedOrder", new LuaInterface.LuaCSFunction(CheckUnfinishedOrder));
-        type1[3] = new LuaMethod("Pay", new LuaInterface.LuaCSFunction(Pay));
-        type1[4] = new LuaMethod("CheckGooglePlayLicense", new LuaInterface.LuaCSFunction(CheckGooglePlayLicense));
-        type1[5] = new LuaMethod("New", new LuaInterface.LuaCSFunction(_CreatePayManager));
-        type1[6] = new LuaMethod("GetClassType", new LuaInterface.LuaCSFunction(GetClassType));
+        LuaMethod[] methods = new LuaMethod[8];
+        methods[0] = new LuaMethod("Init", new LuaInterface.LuaCSFunction(Init));
+        methods[1] = new LuaMethod("Clean", new LuaInterface.LuaCSFunction(Clean));
+        methods[2] = new LuaMethod("CheckUnfinishedOrder", new LuaInterface.LuaCSFunction(CheckUnfinishedOrder));
+        methods[3] = new LuaMethod("Pay", new LuaInterface.LuaCSFunction(Pay));
+        methods[4] = new LuaMethod("CheckGooglePlayLicense", new LuaInterface.LuaCSFunction(CheckGooglePlayLicense));
+        methods[5] = new LuaMethod("New", new LuaInterface.LuaCSFunction(_CreatePayManager));
+        methods[6] = new LuaMethod("GetClassType", new LuaInterface.LuaCSFunction(GetClassType));
         // __eq lets Lua's == compare two PayManager references through Unity's own object equality
         // instead of userdata identity.
-        type1[7] = new LuaMethod("__eq", new LuaInterface.LuaCSFunction(Lua_Eq));
-        LuaField[] type2 = new LuaField[5];
-        type2[0] = new LuaField("onInitedEvent", new LuaInterface.LuaCSFunction(get_onInitedEvent), new LuaInterface.LuaCSFunction(set_onInitedEvent));
-        type2[1] = new LuaField("onGooglePlayLicenseFailed", new LuaInterface.LuaCSFunction(get_onGooglePlayLicenseFailed), new LuaInterface.LuaCSFunction(set_onGooglePlayLicenseFailed));
-        type2[2] = new LuaField("onPayError", new LuaInterface.LuaCSFunction(get_onPayError), new LuaInterface.LuaCSFunction(set_onPayError));
-        type2[3] = new LuaField("onPaySuccess", new LuaInterface.LuaCSFunction(get_onPaySuccess), new LuaInterface.LuaCSFunction(set_onPaySuccess));
-        type2[4] = new LuaField("onUnfinishedOrderChecked", new LuaInterface.LuaCSFunction(get_onUnfinishedOrderChecked), new LuaInterface.LuaCSFunction(set_onUnfinishedOrderChecked));
+        methods[7] = new LuaMethod("__eq", new LuaInterface.LuaCSFunction(Lua_Eq));
+        LuaField[] fields = new LuaField[5];
+        fields[0] = new LuaField("onInitedEvent", new LuaInterface.LuaCSFunction(get_onInitedEvent), new LuaInterface.LuaCSFunction(set_onInitedEvent));
+        fields[1] = new LuaField("onGooglePlayLicenseFailed", new LuaInterface.LuaCSFunction(get_onGooglePlayLicenseFailed), new LuaInterface.LuaCSFunction(set_onGooglePlayLicenseFailed));
+        fields[2] = new LuaField("onPayError", new LuaInterface.LuaCSFunction(get_onPayError), new LuaInterface.LuaCSFunction(set_onPayError));
+        fields[3] = new LuaField("onPaySuccess", new LuaInterface.LuaCSFunction(get_onPaySuccess), new LuaInterface.LuaCSFunction(set_onPaySuccess));
+        fields[4] = new LuaField("onUnfinishedOrderChecked", new LuaInterface.LuaCSFunction(get_onUnfinishedOrderChecked), new LuaInterface.LuaCSFunction(set_onUnfinishedOrderChecked));
         // Registers the bindings as a Lua library named "PayManager" with MonoBehaviour as its
-        // base, so scripts see the methods in type1 and the event hooks in type2 as members of
+        // base, so scripts see the entries of methods and the event hooks in fields as members of
         // that table.
-        LuaScriptMgr.RegisterLib(L, "PayManager", typeof(PayManager), type1, type2, typeof(UnityEngine.MonoBehaviour));
+        LuaScriptMgr.RegisterLib(L, "PayManager", typeof(PayManager), methods, fields, typeof(UnityEngine.MonoBehaviour));
     }
 
     [LuaInterface.MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
