@@ -1,8 +1,5 @@
 public class PayManagerWrap
 {
-    public PayManagerWrap()
-    {
-    }
     private static System.Type classType = typeof(PayManager);
     public static void Register(System.IntPtr L)
     {
