@@ -299,8 +299,7 @@ public class PayManagerWrap
         // Pay takes exactly one argument, the product id, read as a string from slot 1, because it
         // is a static call with no instance on the stack.
         LuaScriptMgr.CheckArgsCount(L, 1);
-        string luaString = LuaScriptMgr.GetLuaString(L, 1);
-        PayManager.Pay(luaString);
+        PayManager.Pay(LuaScriptMgr.GetLuaString(L, 1));
         return 0;
     }
 
@@ -321,8 +320,7 @@ public class PayManagerWrap
         // equal.
         UnityEngine.Object o1 = LuaScriptMgr.GetLuaObject(L, 1) as UnityEngine.Object;
         UnityEngine.Object o2 = LuaScriptMgr.GetLuaObject(L, 2) as UnityEngine.Object;
-        bool o = o1 == o2;
-        LuaScriptMgr.Push(L, o);
+        LuaScriptMgr.Push(L, o1 == o2);
         return 1;
     }
 }
