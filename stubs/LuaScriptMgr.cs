@@ -19,7 +19,7 @@ namespace LuaInterface
 
     public enum LuaTypes
     {
-        LUA_TTABLE = 5,
+        LUA_TTABLE = (int)LuaType.Table,
     }
 
     public static class LuaDLL
